@@ -31,6 +31,7 @@ namespace TelviLio
 
             if (player.IsInMeleeCombat)
             {
+                waitingToDisperse = false;
                 if (!isFighting)
                 {
                     isFighting = true;
@@ -40,7 +41,6 @@ namespace TelviLio
                 else
                 {
                     KeepSpectatorsAround();
-                    waitingToDisperse = false;
                 }
             }
             else
@@ -59,9 +59,7 @@ namespace TelviLio
 
                     if (!anyEnemiesAlive)
                     {
-                        // The deadline is set only once per quiet stretch. The flag is cleared
-                        // again only when the player re-enters melee, not when tracked enemies
-                        // resume combat.
+                        // The deadline is set only once per quiet stretch.
                         if (!waitingToDisperse)
                         {
                             fightEndTime = DateTime.Now.AddSeconds(5);
@@ -77,6 +75,7 @@ namespace TelviLio
                     else
                     {
                         KeepSpectatorsAround();
+                        waitingToDisperse = false;
                     }
                 }
             }

@@ -69,12 +69,6 @@ namespace TelviLio.Tests
             Assert.Equal(new[] { "StandStill", "TurnTo player" }, walker.Task.Given);
             Assert.Equal(new[] { "GoTo (8.0, 0.0, 0.0)", "TurnTo player" }, far.Task.Given);
             Assert.Empty(gone.Task.Given);
-
-            // Out of melee, a remembered enemy still fighting holds the crowd.
-            band.Task.Given.Clear();
-            player.IsInMeleeCombat = false;
-            client.RaiseTick();
-            Assert.Equal(new[] { "TurnTo player" }, band.Task.Given);
         }
 
         [Fact]
@@ -86,7 +80,16 @@ namespace TelviLio.Tests
             watcher.Task.Given.Clear();
 
             player.IsInMeleeCombat = false;
-            enemy.IsAlive = false;
+            enemy.IsInCombat = false;
+            client.RaiseTick();
+            Thread.Sleep(1000);
+
+            // Out of melee, a remembered enemy fighting again holds the crowd.
+            enemy.IsInCombat = true;
+            client.RaiseTick();
+            Assert.Contains("TurnTo player", watcher.Task.Given);
+            watcher.Task.Given.Clear();
+            enemy.IsInCombat = false;
             client.RaiseTick();
             Thread.Sleep(4500);
             client.RaiseTick();
