@@ -41,8 +41,8 @@ namespace Example
 
             enemy.IsAlive = false;
             player.IsInMeleeCombat = false;
-            DateTime quiet = DateTime.Now;
             Tick(client);
+            DateTime quiet = DateTime.Now;
             Report("The enemy dies and the player leaves melee");
 
             while (bystanders.All(ped => ped.Task.Given.Count == 0))
