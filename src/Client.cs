@@ -113,10 +113,10 @@ namespace TelviLio
                     // Peds already within 2 m are skipped, as are those 40 m or more away.
                     if (dist > 2.0f && dist < 40.0f)
                     {
-                        // They head to the player's own spot. KeepSpectatorsAround then holds them
-                        // once they come within 2 m.
-                        ped.Task.GoTo(player.Position, 1.0f, 3000);
+                        // They head to the player's own spot, the walk given last, as each task replaces
+                        // the one before. KeepSpectatorsAround then holds them once they come within 2 m.
                         ped.Task.TurnTo(player, 1000);
+                        ped.Task.GoTo(player.Position, 1.0f, 3000);
                         spectators.Add(ped);
                     }
                 }
@@ -145,6 +145,7 @@ namespace TelviLio
                         Vector3 dir = (playerPos - ped.Position).Normalized;
                         Vector3 target = ped.Position + dir * 2f;
                         ped.Task.GoTo(target, 1.5f, 2000);
+                        continue;
                     }
 
                     ped.Task.TurnTo(player, 1000);

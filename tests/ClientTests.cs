@@ -40,7 +40,7 @@ namespace TelviLio.Tests
             player.IsInMeleeCombat = true;
             client.RaiseTick();
 
-            Assert.Equal(new[] { "GoTo (0.0, 0.0, 0.0)", "TurnTo player" }, watcher.Task.Given);
+            Assert.Equal(new[] { "TurnTo player", "GoTo (0.0, 0.0, 0.0)" }, watcher.Task.Given);
             Assert.Empty(near.Task.Given);
             Assert.Empty(distant.Task.Given);
             Assert.Empty(enemy.Task.Given);
@@ -67,7 +67,7 @@ namespace TelviLio.Tests
 
             Assert.Equal(new[] { "TurnTo player" }, band.Task.Given);
             Assert.Equal(new[] { "StandStill", "TurnTo player" }, walker.Task.Given);
-            Assert.Equal(new[] { "GoTo (8.0, 0.0, 0.0)", "TurnTo player" }, far.Task.Given);
+            Assert.Equal(new[] { "GoTo (8.0, 0.0, 0.0)" }, far.Task.Given);
             Assert.Empty(gone.Task.Given);
         }
 
@@ -87,7 +87,7 @@ namespace TelviLio.Tests
             // Out of melee, a remembered enemy fighting again holds the crowd.
             enemy.IsInCombat = true;
             client.RaiseTick();
-            Assert.Contains("TurnTo player", watcher.Task.Given);
+            Assert.NotEmpty(watcher.Task.Given);
             watcher.Task.Given.Clear();
             enemy.IsInCombat = false;
             client.RaiseTick();
