@@ -5,7 +5,7 @@ using Xunit;
 
 namespace TelviLio.Tests
 {
-    // One class, so that no two tests share the stand-in's world at once.
+    // One class, so no two tests share the stand-in's world at once.
     public class ClientTests
     {
         private readonly Ped player;
@@ -87,7 +87,7 @@ namespace TelviLio.Tests
             // Out of melee, a remembered enemy fighting again holds the crowd.
             enemy.IsInCombat = true;
             client.RaiseTick();
-            Assert.NotEmpty(watcher.Task.Given);
+            Assert.Contains("GoTo (8.0, 0.0, 0.0)", watcher.Task.Given);
             watcher.Task.Given.Clear();
             enemy.IsInCombat = false;
             client.RaiseTick();
